@@ -78,9 +78,11 @@ namespace Albenor.Common.Update.Source
         }
 
 
+        internal const string AppFileName = "Albenor.V6.Client.Windows.exe";
+
         private string GetAppFileName()
         {
-            return Path.Combine(param.Verzeichnis, "Albenor.V6.Client.Windows.exe");
+            return Path.Combine(param.Verzeichnis, AppFileName);
         }
 
 

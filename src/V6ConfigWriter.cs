@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Xml;
+
+namespace Albenor.Common.Update.Source
+{
+    /// <summary>
+    /// Stores an installation in V6.config; keys already there, such as UpdateServer, are kept.
+    /// </summary>
+    class V6ConfigWriter
+    {
+        private Dictionary<string, string> values;
+
+        public void Write(InstallParam param)
+        {
+            string fileName = V6ConfigReader.GetFileName();
+            Trace.WriteLine(string.Format("{0} wird geschrieben ...", fileName));
+            values = V6ConfigReader.Load();
+            SetValue("Kunde", param.Kunde);
+            SetValue("Login", param.Login);
+            SetValue("TcpChannel", param.TcpChannel);
+            SetValue("V6Manager", param.V6Manager);
+            SetValue("Application", Path.Combine(param.Verzeichnis, Installer.AppFileName));
+            // In terminal-server mode the user name is registered instead of the computer name.
+            SetValue("ComputerName", param.TerminalServerModus ? Environment.UserName : null);
+            ProxyInfo proxyInfo = param.ProxyInfo ?? new ProxyInfo();
+            SetValue("ProxyServer", proxyInfo.Server);
+            SetValue("ProxyUser", proxyInfo.User);
+            SetValue("ProxyPassword", proxyInfo.Password);
+            SetValue("ProxyDomain", proxyInfo.Domain);
+
+            XmlDocument document = new XmlDocument();
+            XmlElement appSettings = document.CreateElement("appSettings");
+            document.AppendChild(document.CreateElement("configuration")).AppendChild(appSettings);
+            foreach (KeyValuePair<string, string> pair in values)
+            {
+                XmlElement add = document.CreateElement("add");
+                add.SetAttribute("key", pair.Key);
+                add.SetAttribute("value", pair.Value);
+                appSettings.AppendChild(add);
+            }
+            document.Save(fileName);
+        }
+
+        /// <summary>
+        /// An empty value removes the key.
+        /// </summary>
+        private void SetValue(string key, string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                values.Remove(key);
+            }
+            else
+            {
+                values[key] = value;
+            }
+        }
+    }
+}

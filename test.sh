@@ -1,10 +1,11 @@
 #!/bin/bash
-# Installs what is missing (as root), starts Xvfb when there is no DISPLAY, builds and runs the tests.
+# Installs what is missing (as root), starts Xvfb when there is no DISPLAY, builds the program and
+# the stand-ins, and runs the tests with what the start command sets for the program.
 set -e
 cd "$(dirname "$0")"
-if ! command -v mono >/dev/null || ! command -v Xvfb >/dev/null; then
+if ! command -v mono >/dev/null || ! command -v Xvfb >/dev/null || ! command -v gcc >/dev/null; then
     apt-get update
-    DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete xvfb
+    DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete xvfb gcc
 fi
 if [ -z "$DISPLAY" ]; then
     n=99
@@ -14,5 +15,5 @@ if [ -z "$DISPLAY" ]; then
     export DISPLAY=:$n
     sleep 1
 fi
-export MONO_IOMAP=all
+. stubs/env.sh
 dotnet test tests/V6Setup.Tests

@@ -336,9 +336,10 @@ namespace Albenor.Common.Update.Source
                     // This clears the progress text that LoadKundenXml reported through
                     // CustomBackgroundContext.
                     this.ShowInfo("");
-
-                    txtFirma.Text = currentKundenXml.Firma;
                 }
+
+                // Also set when the customer was already loaded at start, so its company shows.
+                txtFirma.Text = currentKundenXml.Firma;
 
                 RefreshComboBox();
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -90,11 +91,27 @@ namespace Albenor.Common.Update.Source.Tests
 
     static class Sandbox
     {
+        /// <summary>
+        /// Mono's Windows Forms post the end of a background worker to the first UI thread, so all
+        /// dialogs of the tests share one.
+        /// </summary>
+        private static readonly BlockingCollection<Action> UiQueue = new BlockingCollection<Action>();
+
         static Sandbox()
         {
             // The settings file lives below the roaming application data, which Mono takes from
             // XDG_CONFIG_HOME; the tests get their own.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", NewDir());
+            Thread uiThread = new Thread(() =>
+            {
+                foreach (Action action in UiQueue.GetConsumingEnumerable())
+                {
+                    action();
+                }
+            });
+            uiThread.IsBackground = true;
+            uiThread.SetApartmentState(ApartmentState.STA);
+            uiThread.Start();
         }
 
         public static string NewDir()
@@ -168,30 +185,64 @@ namespace Albenor.Common.Update.Source.Tests
         public static DialogResult ShowDialog(Func<Form> createForm)
         {
             DialogResult result = DialogResult.None;
+            RunOnUiThread(() =>
+            {
+                using (Form form = createForm())
+                {
+                    result = form.ShowDialog();
+                }
+            });
+            return result;
+        }
+
+        public static void RunOnUiThread(Action action)
+        {
             Exception error = null;
-            Thread thread = new Thread(() =>
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            UiQueue.Add(() =>
             {
                 try
                 {
-                    using (Form form = createForm())
-                    {
-                        result = form.ShowDialog();
-                    }
+                    action();
                 }
                 catch (Exception exc)
                 {
                     error = exc;
                 }
+                finally
+                {
+                    done.Set();
+                }
             });
-            thread.IsBackground = true;
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromSeconds(60)), "The dialog did not close.");
+            Assert.True(done.Wait(TimeSpan.FromSeconds(60)), "The dialog did not close.");
             if (error != null)
             {
                 throw error;
             }
-            return result;
+        }
+    }
+
+    /// <summary>
+    /// The V6 server stand-in, started once in this process on a free loopback port; each test
+    /// writes the settings it answers from.
+    /// </summary>
+    static class V6ServerStandIn
+    {
+        private static readonly string SettingsFile = Path.Combine(Sandbox.NewDir(), "V6Server.settings");
+
+        public static string TcpChannel { get; }
+
+        static V6ServerStandIn()
+        {
+            int port = Sandbox.FreePort();
+            File.WriteAllText(SettingsFile, "");
+            V6Server.V6Server.Start(port, SettingsFile);
+            TcpChannel = "tcp://127.0.0.1:" + port + "/";
+        }
+
+        public static void Answer(params string[] settings)
+        {
+            File.WriteAllLines(SettingsFile, settings);
         }
     }
 }

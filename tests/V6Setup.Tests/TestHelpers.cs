@@ -179,22 +179,9 @@ namespace Albenor.Common.Update.Source.Tests
         }
 
         /// <summary>
-        /// Runs a dialog on its own UI thread, as the program does, and fails after a minute
-        /// instead of waiting for a click on an error message.
+        /// Runs on the one UI thread of the tests and fails after a minute instead of waiting for
+        /// a click on an error message.
         /// </summary>
-        public static DialogResult ShowDialog(Func<Form> createForm)
-        {
-            DialogResult result = DialogResult.None;
-            RunOnUiThread(() =>
-            {
-                using (Form form = createForm())
-                {
-                    result = form.ShowDialog();
-                }
-            });
-            return result;
-        }
-
         public static void RunOnUiThread(Action action)
         {
             Exception error = null;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using Xunit;
 
 namespace Albenor.Common.Update.Source.Tests
@@ -34,17 +34,26 @@ namespace Albenor.Common.Update.Source.Tests
         }
 
         [Fact]
-        public void ServerModeUpdateUnpacksThePackageAndChecksItsChecksums()
+        public void ServerModeUpdateUnpacksThePackageChecksItAndLogsTheRun()
         {
             Sandbox.WriteZip(Path.Combine(server.Root, "V6-Server.zip"), Files);
             File.WriteAllText(Path.Combine(appDir, "Albenor.V6.Client.Windows.exe"), "old");
+            string exe = typeof(Program).Assembly.Location;
+            ProcessStartInfo startInfo = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", ServerArgs("V6-Server.zip"))) { UseShellExecute = false };
 
-            DialogResult result = Sandbox.ShowDialog(() => Program.CreateUpdateForm(ServerArgs("V6-Server.zip")));
+            using (Process process = Process.Start(startInfo))
+            {
+                Assert.True(process.WaitForExit(60000), "The update dialog did not close.");
+                Assert.Equal(0, process.ExitCode);
+            }
 
-            Assert.Equal(DialogResult.OK, result);
             Assert.Equal("client", File.ReadAllText(Path.Combine(appDir, "Albenor.V6.Client.Windows.exe")));
             Assert.Equal("report", File.ReadAllText(Path.Combine(appDir, "Lib", "Report.dll")));
-            Assert.True(File.Exists(Path.Combine(appDir, "Prüfsumme.xml")));
+            string log = File.ReadAllText(Path.Combine(Path.GetDirectoryName(exe), "V6-Update.Log"));
+            foreach (string line in new[] { "Build: ", "Version: ", "Parameter 4: Server", "OK: Albenor.V6.Client.Windows.exe", "Update erfolgreich.", "Beendet: " })
+            {
+                Assert.Contains(line, log);
+            }
         }
 
         [Fact]

@@ -9,7 +9,6 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
-using System.Windows.Forms;
 using Xunit;
 
 // The program keeps its state in static instances (command line, settings, update info).

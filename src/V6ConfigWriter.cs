@@ -11,25 +11,23 @@ namespace Albenor.Common.Update.Source
     /// </summary>
     class V6ConfigWriter
     {
-        private Dictionary<string, string> values;
-
         public void Write(InstallParam param)
         {
             string fileName = V6ConfigReader.GetFileName();
             Trace.WriteLine(string.Format("{0} wird geschrieben ...", fileName));
-            values = V6ConfigReader.Load();
-            SetValue("Kunde", param.Kunde);
-            SetValue("Login", param.Login);
-            SetValue("TcpChannel", param.TcpChannel);
-            SetValue("V6Manager", param.V6Manager);
-            SetValue("Application", Path.Combine(param.Verzeichnis, Installer.AppFileName));
+            Dictionary<string, string> values = V6ConfigReader.Load();
+            SetValue(values, "Kunde", param.Kunde);
+            SetValue(values, "Login", param.Login);
+            SetValue(values, "TcpChannel", param.TcpChannel);
+            SetValue(values, "V6Manager", param.V6Manager);
+            SetValue(values, "Application", Path.Combine(param.Verzeichnis, Installer.AppFileName));
             // In terminal-server mode the user name is registered instead of the computer name.
-            SetValue("ComputerName", param.TerminalServerModus ? Environment.UserName : null);
+            SetValue(values, "ComputerName", param.TerminalServerModus ? Environment.UserName : null);
             ProxyInfo proxyInfo = param.ProxyInfo ?? new ProxyInfo();
-            SetValue("ProxyServer", proxyInfo.Server);
-            SetValue("ProxyUser", proxyInfo.User);
-            SetValue("ProxyPassword", proxyInfo.Password);
-            SetValue("ProxyDomain", proxyInfo.Domain);
+            SetValue(values, "ProxyServer", proxyInfo.Server);
+            SetValue(values, "ProxyUser", proxyInfo.User);
+            SetValue(values, "ProxyPassword", proxyInfo.Password);
+            SetValue(values, "ProxyDomain", proxyInfo.Domain);
 
             XmlDocument document = new XmlDocument();
             XmlElement appSettings = document.CreateElement("appSettings");
@@ -47,7 +45,7 @@ namespace Albenor.Common.Update.Source
         /// <summary>
         /// An empty value removes the key.
         /// </summary>
-        private void SetValue(string key, string value)
+        private static void SetValue(Dictionary<string, string> values, string key, string value)
         {
             if (string.IsNullOrEmpty(value))
             {

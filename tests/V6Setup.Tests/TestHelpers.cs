@@ -134,7 +134,7 @@ namespace Albenor.Common.Update.Source.Tests
         /// </summary>
         public static void ResetConfig(string updateServer = null)
         {
-            string fileName = Path.Combine(Updater.GetUpdateExePath(), "V6.config");
+            string fileName = V6ConfigReader.GetFileName();
             File.Delete(fileName);
             if (updateServer != null)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Xunit;
 
@@ -90,7 +91,9 @@ namespace Albenor.Common.Update.Source.Tests
             Assert.Equal("zentrale", shown["cboLogin"]);
             Assert.Equal("/opt/V6/zentrale", shown["txtVerzeichnis"]);
             Assert.Equal(Environment.MachineName, shown["txtComputer"]);
-            Assert.Equal("64 Bit-Betriebssystem", shown["txtSystemtyp"]);
+            Architecture os = RuntimeInformation.OSArchitecture;
+            Assert.Equal(os == Architecture.X64 ? "64 Bit-Betriebssystem" : os == Architecture.X86 ? "32 Bit-Betriebssystem" : "(unbekannt)",
+                shown["txtSystemtyp"]);
             Assert.Equal("Version 6.0", shown["lblVersion"]);
         }
 

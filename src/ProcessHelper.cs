@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace Albenor.Common.Update.Source
 {
@@ -49,10 +50,11 @@ namespace Albenor.Common.Update.Source
             using (StreamReader srOut = proc.StandardOutput)
             using (StreamReader srErr = proc.StandardError)
             {
-                // Stdout is read to the end before stderr, so a process filling the stderr pipe
-                // first can block both sides.
+                // Stderr is read alongside stdout, so a process filling the stderr pipe first
+                // does not block both sides.
+                Task<string> errorsTask = srErr.ReadToEndAsync();
                 Trace.WriteLine(srOut.ReadToEnd());
-                string errors = srErr.ReadToEnd();
+                string errors = errorsTask.Result;
                 if (!string.IsNullOrEmpty(errors))
                 {
                     Trace.WriteLine("Error:");

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Albenor.Common.Update.Source.Tests
@@ -52,6 +53,15 @@ namespace Albenor.Common.Update.Source.Tests
 
             Assert.False(File.Exists(shortcut));
             Assert.False(Directory.Exists(dir));
+        }
+
+        [Fact]
+        public void AToolWhoseErrorsFillTheirPipeFirstIsWaitedFor()
+        {
+            Task<int> run = Task.Run(() => ProcessHelper.StartAndWait("sh", "-c \"yes Fehler | head -c 200000 >&2; echo fertig\""));
+
+            Assert.True(run.Wait(TimeSpan.FromSeconds(30)), "The tool and the setup wait for each other.");
+            Assert.Equal(0, run.Result);
         }
     }
 }

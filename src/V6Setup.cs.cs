@@ -544,6 +544,7 @@ namespace Albenor.Common.Update.Source
 				string listLabelDir = null;
 				string elsterVersion = null;
 				string elsterDir = null;
+				string cwServiceDir = null;
 				string computerName = EnvironmentInfo.ComputerName;
 				string userName = Environment.UserName;
 				using (DataSet dataSet = ServiceGateway.GetClientUpdateInfo(new object[] { computerName, userName }))
@@ -568,6 +569,9 @@ namespace Albenor.Common.Update.Source
 							break;
 						case "ElsterDir":
 							elsterDir = PathHelper.GetFullPath(value);
+							break;
+						case "cwServiceDir":
+							cwServiceDir = PathHelper.GetFullPath(value);
 							break;
 						case "UpdateServer":
 							addServer(value);
@@ -633,7 +637,7 @@ namespace Albenor.Common.Update.Source
 				else if (updateModus == UpdateModus.CwService)
 				{
 					fileName = "cwServiceSetup.zip";
-					string fullPath = PathHelper.GetFullPath("cwServiceDir");
+					string fullPath = cwServiceDir;
 					if (string.IsNullOrEmpty(fullPath))
 					{
 						throw new ApplicationException("cwService-Verzeichnis nicht definiert.");

@@ -1,7 +1,7 @@
 // Stand-in for the V6 server, which V6Setup reaches over .NET Remoting (ServiceGateway). It serves
 // AdminService.rem and ApplicationService.rem on a loopback TCP port and answers from its own
 // settings file of "Key=Value" lines, read anew on every call:
-//   Version, ListLabelVersion, ListLabelDir, ElsterVersion, ElsterDir, UpdateServer, Proxy...
+//   Version, ListLabelVersion, ListLabelDir, ElsterVersion, ElsterDir, cwServiceDir, UpdateServer, Proxy...
 //     are the rows of GetClientUpdateInfo;
 //   ClientUpdateUri and AlternativeUpdateUri (one line each) answer the ApplicationService.
 // Usage: V6Server.exe <port> <settings file>

@@ -76,7 +76,7 @@ namespace Albenor.Common.Update.Source.Tests
         [Theory]
         [InlineData("ListLabel", "LL-25.zip", "LL")]
         [InlineData("Elster", "ERiC-38.zip", "Elster")]
-        [InlineData("cwService", "cwServiceSetup.zip", "cwServiceDir")]
+        [InlineData("cwService", "cwServiceSetup.zip", "cwService")]
         [InlineData("VsRedistributables", "vc_redist_2017.x86.exe", "Elster/VSRedist")]
         public void ComponentUpdatesEmptyTheirFolderFirst(string mode, string fileName, string folder)
         {
@@ -92,7 +92,7 @@ namespace Albenor.Common.Update.Source.Tests
             {
                 File.WriteAllText(Path.Combine(server.Root, fileName), mode);
             }
-            V6ServerStandIn.Answer("ListLabelVersion=25", "ListLabelDir=LL", "ElsterVersion=38", "ElsterDir=" + Path.Combine(appDir, "Elster"), "UpdateServer=" + server.BaseUrl);
+            V6ServerStandIn.Answer("ListLabelVersion=25", "ListLabelDir=LL", "ElsterVersion=38", "ElsterDir=" + Path.Combine(appDir, "Elster"), "cwServiceDir=cwService", "UpdateServer=" + server.BaseUrl);
 
             Update(mode, V6ServerStandIn.TcpChannel);
 

@@ -63,7 +63,8 @@ namespace Albenor.Common.Update.Source
                 cboTerminalserver.SelectedIndex = 1;
 
                 this.BringToFrontWorkaround();
-                this.bwInitialize.RunWorkerAsync();
+                // The proxy boxes are read here, on the UI thread, and handed to the worker.
+                this.bwInitialize.RunWorkerAsync(this.GetProxyInfo());
             }
         }
 
@@ -206,7 +207,7 @@ namespace Albenor.Common.Update.Source
             string lKunde = V6ConfigReader.Instance.GetValue("Kunde");
             if (!string.IsNullOrEmpty(lKunde))
             {
-                LoadKundenXml(lContext, lKunde);
+                LoadKundenXml(lContext, lKunde, (ProxyInfo)e.Argument);
             }
         }
 
@@ -293,10 +294,8 @@ namespace Albenor.Common.Update.Source
             };
         }
 
-        private void LoadKundenXml(BackgroundContext bw, string kunde)
+        private void LoadKundenXml(BackgroundContext bw, string kunde, ProxyInfo proxyInfo)
         {
-            ProxyInfo proxyInfo = this.GetProxyInfo();
-
             KundenXml lKundenXml = new KundenXml();
             lKundenXml.Initialize(bw, kunde, proxyInfo);
 
@@ -331,7 +330,7 @@ namespace Albenor.Common.Update.Source
                 {
                     CustomBackgroundContext lContext = new CustomBackgroundContext(this);
 
-                    this.LoadKundenXml(lContext, lKunde);
+                    this.LoadKundenXml(lContext, lKunde, this.GetProxyInfo());
 
                     // This clears the progress text that LoadKundenXml reported through
                     // CustomBackgroundContext.
@@ -586,9 +585,9 @@ namespace Albenor.Common.Update.Source
 
             if (!lInstallerFacade.Succeeded)
             {
-                // The log is read through a temporary copy, not the file itself. GetRandomFileName
-                // returns a bare name, so the copy lands in the current directory.
-                string lTempFileName = System.IO.Path.GetRandomFileName();
+                // The log is read through a temporary copy, not the file itself. The copy lands in
+                // the temporary folder, as the current directory may not be writable.
+                string lTempFileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
                 string log;
                 try
                 {
@@ -716,12 +715,17 @@ namespace Albenor.Common.Update.Source
                 // The timeout is in milliseconds: 10000 is 10 seconds, which limits how long the
                 // dialog blocks when the mail server is unreachable.
                 System.Net.Mail.SmtpClient client = new System.Net.Mail.SmtpClient("smtp.ionos.de", 587) { Timeout = 10000 };
-                NetworkCredential credential = new System.Net.NetworkCredential("post@support.example", "<SMTP_PASSWORD>");
+                // The password is not built in: it is the setting SmtpPassword in V6.config.
+                NetworkCredential credential = new System.Net.NetworkCredential("post@support.example", V6ConfigReader.Instance.GetValue("SmtpPassword"));
                 client.UseDefaultCredentials = false;
                 client.Credentials = credential;
                 client.EnableSsl = true;
 
-                client.Send(message);
+                using (message)
+                using (client)
+                {
+                    client.Send(message);
+                }
             }
             catch (Exception exc)
             {

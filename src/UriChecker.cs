@@ -345,7 +345,13 @@ namespace Albenor.Common.Update.Source
             catch (Exception exc)
             {
                 // Any failure, including a wrong status or a redirect, is recorded for LogError
-                // and ThrowError.
+                // and ThrowError. The response of an error status is closed, so its connection is
+                // released.
+                WebException webException = exc as WebException;
+                if (webException != null && webException.Response != null)
+                {
+                    webException.Response.Close();
+                }
                 error = exc;
             }
         }

@@ -280,17 +280,17 @@ namespace Albenor.Common.Update.Source
 						{
 							try
 							{
-								string text = fileNames[i];
-								Uri fileUri = new Uri(uri, text);
+								string fileName = fileNames[i];
+								Uri fileUri = new Uri(uri, fileName);
 								if (i == 0)
 								{
 									myWebClient.Proxy = MyWebClient.CreateProxy(proxyInfo, fileUri);
-									myWebClient.TimeOut = 3000;
+									myWebClient.TimeOut = timeout_ms;
 								}
 								using (Stream stream = myWebClient.OpenRead(fileUri.AbsoluteUri))
 								{
 									T value = fn(stream);
-									Downloads.Add(text, value);
+									Downloads.Add(fileName, value);
 								}
 							}
 							catch (Exception exc)
@@ -447,9 +447,7 @@ namespace Albenor.Common.Update.Source
 		private static HashSet<string> GetManagerKennerMap(List<string> serverList, ProxyInfo proxyInfo)
 		{
 			HashSet<string> hashSet = new HashSet<string>();
-			List<string> list = new List<string>();
-			list.Add("V6-Manager.xml");
-			List<string> fileNames = list;
+			List<string> fileNames = new List<string> { "V6-Manager.xml" };
 			Dictionary<string, List<XmlDocument>> dictionary = FetchAll(serverList, fileNames, proxyInfo);
 			if (IsNonEmpty(dictionary))
 			{
@@ -602,7 +600,7 @@ namespace Albenor.Common.Update.Source
 					{
 						throw new ApplicationException("Die V6-Version konnte nicht ermittelt werden.");
 					}
-					fileName = "V6-Client-" + v6VersionString.ToString() + ".zip";
+					fileName = "V6-Client-" + v6VersionString + ".zip";
 					v6UpdateInfo.InstallDir = CommandLine.Instance.ApplicationDir;
 				}
 				else if (updateModus == UpdateModus.ListLabel)
@@ -637,13 +635,12 @@ namespace Albenor.Common.Update.Source
 				else if (updateModus == UpdateModus.CwService)
 				{
 					fileName = "cwServiceSetup.zip";
-					string fullPath = cwServiceDir;
-					if (string.IsNullOrEmpty(fullPath))
+					if (string.IsNullOrEmpty(cwServiceDir))
 					{
 						throw new ApplicationException("cwService-Verzeichnis nicht definiert.");
 					}
-					BackupManager.ClearDirectory(fullPath);
-					v6UpdateInfo.InstallDir = fullPath;
+					BackupManager.ClearDirectory(cwServiceDir);
+					v6UpdateInfo.InstallDir = cwServiceDir;
 					v6UpdateInfo.UriCheckerParam.NoCache = true;
 				}
 				else if (updateModus == UpdateModus.VsRedistributables)
@@ -736,17 +733,17 @@ namespace Albenor.Common.Update.Source
 			UpdateModus updateModus = CommandLine.Instance.UpdateModus;
 			if (updateModus == UpdateModus.Server)
 			{
-				V6UpdateInfo.Instance = V6UpdateInfo.CommandLineReader.GetV6UpdateInfo(updateModus);
+				Instance = CommandLineReader.GetV6UpdateInfo(updateModus);
 				return;
 			}
 			if (updateModus != UpdateModus.Client)
 			{
-				Instance = V6UpdateInfo.AdminServiceReader.GetV6UpdateInfo(updateModus);
+				Instance = AdminServiceReader.GetV6UpdateInfo(updateModus);
 				return;
 			}
 			try
 			{
-				Instance = V6UpdateInfo.AdminServiceReader.GetV6UpdateInfo(updateModus);
+				Instance = AdminServiceReader.GetV6UpdateInfo(updateModus);
 				if (Instance != null)
 				{
 					return;
@@ -758,17 +755,17 @@ namespace Albenor.Common.Update.Source
 			}
 			try
 			{
-				Instance = V6UpdateInfo.ApplicationServiceReader.GetV6UpdateInfo(updateModus);
+				Instance = ApplicationServiceReader.GetV6UpdateInfo(updateModus);
 				if (Instance != null)
 				{
 					return;
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Trace.WriteLine(ex2);
+				Trace.WriteLine(ex);
 			}
-			V6UpdateInfo.Instance = V6UpdateInfo.CommandLineReader.GetV6UpdateInfo(updateModus);
+			Instance = CommandLineReader.GetV6UpdateInfo(updateModus);
 		}
 
 		public static IList<Uri> CreateUpdateUriList(string fileName, IList<string> updateServerList)
@@ -971,7 +968,7 @@ namespace Albenor.Common.Update.Source
 					}
 					SizeF keySize = graphics.MeasureString(s, font, new SizeF(rectangle.Width, rectangle.Height), stringFormat);
 					graphics.DrawString(s, font, SystemBrushes.ControlDarkDark, rectangle, stringFormat);
-					keyHeight = (int)Math.Floor((double)keySize.Height);
+					keyHeight = (int)Math.Floor(keySize.Height);
 				}
 				stringFormat.Alignment = StringAlignment.Center;
 				stringFormat.HotkeyPrefix = HotkeyPrefix.Show;
@@ -989,7 +986,7 @@ namespace Albenor.Common.Update.Source
 					break;
 				default:
 					rectangle.Y += keyHeight;
-					rectangle.Height = 2 * (int)Math.Ceiling((double)(textSize.Height / linesFilled));
+					rectangle.Height = 2 * (int)Math.Ceiling(textSize.Height / linesFilled);
 					break;
 				}
 				using (Brush textBrush = new SolidBrush(base.Enabled ? base.ForeColor : SystemColors.InactiveCaption))

@@ -244,7 +244,7 @@ namespace Albenor.Common.Update.Source
 
                 this.txtComputer.Text = EnvironmentInfo.ComputerName;
                 this.txtBetriebssystem.Text = EnvironmentInfo.GetOSInfo();
-                this.txtSystemtyp.Text = EnvironmentInfo.GetPlatform().ToString();
+                this.txtSystemtyp.Text = EnvironmentInfo.GetPlatform();
 
                 this.OnSelectedIndexChanged();
 

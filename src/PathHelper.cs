@@ -35,10 +35,9 @@ namespace Albenor.Common.Update.Source
         {
             if (!string.IsNullOrEmpty(name))
             {
-                string Temp = name;
-                for (int i = 0; i < Temp.Length; i++)
+                for (int i = 0; i < name.Length; i++)
                 {
-                    if (Temp[i] > 256)
+                    if (name[i] > 256)
                     {
                         return true;
                     }
